@@ -1,0 +1,129 @@
+using System;
+using System.ComponentModel.Composition;
+using System.Linq;
+using System.Windows;
+using RestSharp;
+using System.Windows.Controls;
+using Common;
+using Microsoft.ApplicationInsights;
+using Microsoft.ApplicationInsights.Extensibility;
+using System.Data.SqlClient;
+using System.Data;
+
+using Newtonsoft.Json.Linq;
+using System.Windows.Threading;
+
+namespace Plugins
+{
+    public partial class MelsaTro : UserControl, IPlugin
+    {
+        /// <summary>
+        /// Runs on the UI thread's dispatcher timer. Each tick advances two counters, so the token
+        /// refresh and the order poll run at different rates.
+        /// </summary>
+        private void timer_Tick(object sender, EventArgs e)
+        {
+            count++;
+            refreshcount++;
+            if (refreshcount > 40000)
+            {
+                refreshtoken();
+                refreshcount = 0;
+            }
+            // The order poll runs only on every sixth tick. The counter is reset inside the try,
+            // so a failing poll waits another six ticks before the next attempt.
+            if (count > 5)
+            {
+                try{
+                count = 0;
+                Telemetry.Flush();
+                db_controls db = new db_controls();
+                // This checks the debug mode value read on the previous poll, because debugm is
+                // refreshed only after this check.
+                if (debugm== "Logging")
+                { db.logging("Control"); }
+                debugmode.Dispatcher.Invoke(new Action(() =>
+                {
+                    debugm = debugmode.Text;
+                }));
+                samba_entity.Dispatcher.Invoke(new Action(() =>
+                {
+                    sentity = samba_entity.Text;
+                }));
+                    
+                string dt = _restaclient.GetPendingOrdersSync(_sessionToken);
+                if(dt!=null) { 
+                responsejson = JObject.Parse(dt);
+                              foreach (var x in responsejson.Orders)
+                {
+                        // The timer is stopped as soon as any order comes in. Nothing in this
+                        // method turns it back on, except the catch path.
+                        timer.IsEnabled = false;
+                        string address = "";
+                        string phone = "";
+                              // Orders without CustomerAddress make the indexer throw. In that
+                              // case the address stays empty and the phone falls back to
+                              // Customer.Mobile.
+                              try
+                              {
+                                  phone = x["CustomerAddress"]["Phone"];
+                                  address = x["CustomerAddress"]["Street1"] + " " + x["CustomerAddress"]["Street2"] + " " + x["CustomerAddress"]["Street3"] + " / " + x["CustomerAddress"]["CityTownName"] + " / " + phone;
+                              }
+                              catch
+                              {
+                                  phone = x["Customer"]["Mobile"];
+                              }
+                                 var products = x["Items"];
+                                  string productList = "Products:\n";
+                                  foreach (var p in products)
+                                  {
+                                      productList += p["Quantity"].ToString() + " X " + p["Name"].ToString() + " \n ";
+                                  }
+
+                                var customer_name = x["Customer"]["FullName"].ToString();
+                                var total = x["Total"].ToString();
+                                var d = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
+                                var ID = x["ID"].ToString();
+                                string phono = Convert.ToString(phone);
+                                // The order is saved with the local time, in ISO-like format, and
+                                // the waiting status text before it is shown.
+                                db.orderekle(ID, total, customer_name, phono, d, waiting_text);
+
+
+
+
+
+              // The grid is reloaded once per order, newest id first, so that each pop-up matches
+              // a grid that already shows its row.
+              string connectionString = Application.Current.Properties["connection_string"].ToString();
+              SqlConnection conn = new SqlConnection(connectionString);
+              string query = "select * from in_melsatro_orders order by id desc";
+              SqlCommand cmd2 = new SqlCommand(query, conn);
+              SqlDataAdapter adapt2 = new SqlDataAdapter(cmd2);
+              DataTable dt2 = new DataTable("in_melsatro_orders");
+              adapt2.Fill(dt2);
+              order_grid.ItemsSource = dt2.DefaultView;
+
+                        onay win2 = new onay();
+                win2.Topmost = true;
+                        win2.siparisno.Content = ID;
+                        win2.musteri_adi.Content = customer_text + customer_name;
+                        win2.musteri_adres.Text = address_text+address;
+                        win2.musteri_urunler.Text = productList;
+                        win2.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                        win2.Show();
+                    }
+                }
+                }
+                catch(Exception)
+                {
+                    // Any failure, whether from a parse, the network or the database, resets the
+                    // stored timer flag and restarts the timer through timer_calistir.
+                    Application.Current.Properties["resta_timer"] = "0";
+                    timer_calistir();
+                }
+            }
+
+        }
+    }
+}
