@@ -31,6 +31,33 @@ namespace Plugin {
             timer.Tick += new EventHandler(timer_Tick);
         }
 
+        public tpop(string baslikmetni, string icerikmetni) : this() {
+            baslik.Text = baslikmetni;
+            icerik.Text = icerikmetni;
+        }
+
+        /// <summary>
+        /// Background and BorderBrush paint the toast's box; the window around it stays
+        /// transparent.
+        /// </summary>
+        public new Brush Background {
+            get { return kutu.Background; }
+            set { kutu.Background = value; }
+        }
+
+        public new Brush BorderBrush {
+            get { return kutu.BorderBrush; }
+            set { kutu.BorderBrush = value; }
+        }
+
+        /// <summary>
+        /// The brush of the title and the text, inherited from the window's Foreground.
+        /// </summary>
+        public Brush FontColor {
+            get { return Foreground; }
+            set { Foreground = value; }
+        }
+
         /// <summary>
         /// This hides Window.Show, so a call made through a Window reference never starts the close
         /// timer.

@@ -112,8 +112,8 @@ namespace Plugins {
 
 						var jsonString = posto.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values1));
 
-						var toast = new ToastPopup.ToastPopUp
-						(we_record_text + " \r\n \r\n" + from_text + ad, "", ToastPopup.NotificationType.Information)
+						var toast = new Plugin.tpop
+						(we_record_text + " \r\n \r\n" + from_text + ad, "")
 						{
 							Background = System.Windows.Media.Brushes.Azure,
 							BorderBrush = System.Windows.Media.Brushes.DarkGray,
@@ -298,7 +298,7 @@ namespace Plugins {
 
 						closeticket.orderguncelle(siparis,accepted_text);
 
-						_restaclient.AcceptOrder(_sessionToken, Convert.ToInt32(siparis), 10);
+						_restaclient.AcceptOrder(_sessionToken, Convert.ToInt32(siparis), 10, HandleOrderResponse);
 
 						order_grid.ItemsSource = null;
 

@@ -38,7 +38,7 @@ namespace Plugins
             f1.void_button.IsEnabled = false;
             db_controls dbcontrols = new db_controls();
             dbcontrols.orderguncelle(siparis, rejected_text);
-            _restaclient.RejectOrder(_sessionToken, Convert.ToInt32(siparis), "Rejected", null);
+            _restaclient.RejectOrder(_sessionToken, Convert.ToInt32(siparis), "Rejected", HandleOrderResponse);
             // Reloads every order, newest first, to rebind the grid after the status change.
             // SqlDataAdapter.Fill opens and closes the connection itself.
             string ConnStr = Application.Current.Properties["connection_string"].ToString();
@@ -62,7 +62,11 @@ namespace Plugins
         {
         }
 
-        private static string ToGraphqlString(string value)
+        private static void HandleOrderResponse(IRestResponse<BaseResponse> response)
+        {
+        }
+
+        internal static string ToGraphqlString(string value)
         {
             // JsonConvert.ToString yields a quoted, escaped JSON string literal that is also valid
             // GraphQL string syntax, so names with quotes or backslashes cannot break the query

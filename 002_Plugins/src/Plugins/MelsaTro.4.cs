@@ -11,8 +11,6 @@ using Common;
 using RestSharp;
 using Magnet.Api.Admin;
 using Magnet.Api.Admin.DTO;
-using Magnet.Api.Admin.RestClients;
-using Magnet.Api.Service.Client.RestClients;
 using HttpStatusCode = System.Net.HttpStatusCode;
 using Microsoft.ApplicationInsights;
 using Microsoft.ApplicationInsights.DataContracts;
@@ -90,7 +88,12 @@ namespace Plugins
             temel.Children.Add(tabControl);
 
             // order list tab
-            order_grid = new DataGrid();
+            order_grid = new DataGrid { AutoGenerateColumns = false };
+            // The constructor sets the headers by index, so the columns exist from the start.
+            foreach (string sutun in new[] { "melsatro_order_id", "accepted_at", "status", "total", "full_name", "phone" })
+            {
+                order_grid.Columns.Add(new DataGridTextColumn { Binding = new System.Windows.Data.Binding(sutun) });
+            }
             order_tab = new TabItem { Content = order_grid };
             tabControl.Items.Add(order_tab);
 

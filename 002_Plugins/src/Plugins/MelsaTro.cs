@@ -22,13 +22,12 @@ namespace Plugins
     {
         int count = 1;
         int refreshcount = 1;
-        static private object responsejson;
+        static private dynamic responsejson;
         static private plugins.restaclient _restaclient;
         static private string _sessionToken;
 
         static private string access_token;
         static private string terminal_id;
-        public MelsaTro tasiyici;
 
         System.Windows.Threading.DispatcherTimer timer = null;
         int samba_baglanti = 0;

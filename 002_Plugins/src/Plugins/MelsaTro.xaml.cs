@@ -117,8 +117,9 @@ namespace Plugins
                 }
                 catch(Exception)
                 {
-                    // Any failure, whether from a parse, the network or the database, resets the
-                    // stored timer flag and restarts the timer through timer_calistir.
+                    // Any failure, whether from a parse, the network or the database, stops this
+                    // timer, resets the stored timer flag and restarts it through timer_calistir.
+                    timer.Stop();
                     Application.Current.Properties["resta_timer"] = "0";
                     timer_calistir();
                 }

@@ -7,7 +7,7 @@ namespace plugins
 {
     public class restaclient
     {
-        private static string REST_API_BASE_URL = "https://api.orders-service.example/admin_v1/";
+        private string REST_API_BASE_URL = Plugins.Properties.Settings.Default.resta_api;
 
         private IRestClient _restClient;
 
@@ -135,7 +135,7 @@ namespace plugins
             request.AddParameter("sessionToken", sessionToken);
             // The menu is sent as one JSON string form field, serialized by RestSharp's
             // serializer, not as the request body.
-            request.AddParameter("menu", new RestSharp.Serializers.JsonSerializer().Serialize(menu));
+            request.AddParameter("menu", new RestSharp.Serialization.Json.JsonSerializer().Serialize(menu));
             // deleteType goes out as its integer enum value.
             request.AddParameter("deleteType", (int)deleteType);
             _restClient.ExecuteAsync(request, callback);

@@ -1,0 +1,6 @@
+namespace Magnet.Api.Admin.DTO
+{
+    public class ReservationListResponse : BaseResponse
+    {
+    }
+}
