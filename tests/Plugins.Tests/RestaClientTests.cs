@@ -45,6 +45,16 @@ namespace Plugins.Tests
                 Assert.Equal(((byte)ApiClient.Windows).ToString(), sunucu.Form["apiClient"]);
                 Assert.Equal("1", sunucu.Form["apiClientVersion"]);
             }
+
+            // A code the service sends that ErrorCodes does not name must not read as NoError.
+            using (YerelSunucu sunucu = new YerelSunucu("{\"ErrorCode\":7}"))
+            {
+                IRestResponse<LoginResponse> cevap = Bekle<IRestResponse<LoginResponse>>(cb => Istemci(sunucu).Login("kasa@ornek.test", "yanlis", ApiClient.Windows, 1, cb));
+
+                Assert.Equal(ResponseStatus.Completed, cevap.ResponseStatus);
+                Assert.NotEqual(ErrorCodes.NoError, cevap.Data.ErrorCode);
+                Assert.Null(cevap.Data.SessionToken);
+            }
         }
 
         [Fact]
