@@ -264,7 +264,7 @@ namespace Plugins
             try
             {
                 string connection_string = Application.Current.Properties["connection_string"].ToString();
-                SqlConnection baglanti   = new SqlConnection(connection_string);
+                using SqlConnection baglanti = new SqlConnection(connection_string);
                 baglanti.Open();
 
                 SqlCommand    cmd        = new SqlCommand("select top 1 Id,StartDate,EndDate from WorkPeriods order by Id desc", baglanti);

@@ -122,6 +122,38 @@ namespace Plugins {
 
 						toast.Show();
 
+						if (puan.ToString() != "0") {
+
+							WebClient wpost = new WebClient();
+							wpost.Encoding = System.Text.Encoding.UTF8;
+
+							var valuess = new Dictionary<string, string>();
+    						valuess.Add("query", "mutation m {addCalculationToTerminalTicket(terminalId:\""+terminal_id+"\",calculationName:\""+samba_point.Text+"\",amount:"+puan+"){id}}");
+
+							if(debugmode.Text == "Logging") dt.logging("mutation m {addCalculationToTerminalTicket(terminalId:\"" + terminal_id + "\",calculationName:\""+samba_point.Text+"\",amount:" + puan + "){id}}");
+
+							wpost.Headers.Add("Authorization", "Bearer " + access_token);
+							wpost.Headers[HttpRequestHeader.ContentType] = "application/json";
+
+							var jsonStringwwt = wpost.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(valuess));
+						}
+
+						if (indirim.ToString() != "0") {
+
+							WebClient wpost2 = new WebClient();
+							wpost2.Encoding = System.Text.Encoding.UTF8;
+
+							var valuess2 = new Dictionary<string, string>();
+    						valuess2.Add("query", "mutation m {addCalculationToTerminalTicket(terminalId:\""+terminal_id+"\",calculationName:\""+samba_discount.Text+"\",amount:"+indirim+"){id}}");
+
+							if(debugmode.Text == "Logging") dt.logging("mutation m {addCalculationToTerminalTicket(terminalId:\"" + terminal_id + "\",calculationName:\""+samba_discount.Text+"\",amount:" + indirim + "){id}}");
+
+							wpost2.Headers.Add("Authorization", "Bearer " + access_token);
+							wpost2.Headers[HttpRequestHeader.ContentType] = "application/json";
+
+							var jsonStringw = wpost2.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(valuess2));
+						}
+
 						int i = 0;
 
         				foreach (var item in aa.Items)
@@ -157,10 +189,10 @@ namespace Plugins {
 
         					foreach (var porsiyonall in item.Options)
 							{
-								dynamic obj = new Newtonsoft.Json.Linq.JObject();
-								obj.tagName = "Default";
         						foreach (var iz in porsiyonall.Values)
         						{
+									dynamic obj = new Newtonsoft.Json.Linq.JObject();
+									obj.tagName = "Default";
 									obj.tag = iz.Name.ToString();
 									obj.price = 0;
                             		obj.quantity = 1;
@@ -171,45 +203,14 @@ namespace Plugins {
         					string extragelsin = SerializeWithoutQuote(array);
         					
 							// add ticket orders
-							if (puan.ToString() != "0") {
-
-								WebClient wpost = new WebClient();
-								wpost.Encoding = System.Text.Encoding.UTF8;
-
-								var valuess = new Dictionary<string, string>();
-    							valuess.Add("query", "mutation m {addCalculationToTerminalTicket(terminalId:\""+terminal_id+"\",calculationName:\""+samba_point.Text+"\",amount:"+puan+"){id}}");
-
-								if(debugmode.Text == "Logging") dt.logging("mutation m {addCalculationToTerminalTicket(terminalId:\"" + terminal_id + "\",calculationName:\""+samba_point.Text+"\",amount:" + puan + "){id}}");
-
-								wpost.Headers.Add("Authorization", "Bearer " + access_token);
-								wpost.Headers[HttpRequestHeader.ContentType] = "application/json";
-
-								var jsonStringwwt = wpost.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(valuess));
-							}
-
-							if (indirim.ToString() != "0") {
-
-								WebClient wpost2 = new WebClient();
-								wpost2.Encoding = System.Text.Encoding.UTF8;
-
-								var valuess2 = new Dictionary<string, string>();
-    							valuess2.Add("query", "mutation m {addCalculationToTerminalTicket(terminalId:\""+terminal_id+"\",calculationName:\""+samba_discount.Text+"\",amount:"+indirim+"){id}}");
-
-								if(debugmode.Text == "Logging") dt.logging("mutation m {addCalculationToTerminalTicket(terminalId:\"" + terminal_id + "\",calculationName:\""+samba_discount.Text+"\",amount:" + indirim + "){id}}");
-
-								wpost2.Headers.Add("Authorization", "Bearer " + access_token);
-								wpost2.Headers[HttpRequestHeader.ContentType] = "application/json";
-
-								var jsonStringw = wpost2.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(valuess2));
-							}
 							//ticket
 							WebClient post = new WebClient();
 							post.Encoding = System.Text.Encoding.UTF8;
 
 							var values = new Dictionary<string, string>();
-    						values.Add("query", "mutation m {addOrderToTerminalTicket(terminalId:\""+terminal_id+"\",productName:\""+graphqlmetin(fisyaziadi)+"\",quantity:"+Convert.ToDecimal(adet)+",portion:\""+graphqlmetin(porsiyonadi)+"\"){orders{uid}}}");
+    						values.Add("query", "mutation m {addOrderToTerminalTicket(terminalId:\""+terminal_id+"\",productName:\""+graphqlmetin(fisyaziadi)+"\",quantity:"+Convert.ToDecimal(adet, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)+",portion:\""+graphqlmetin(porsiyonadi)+"\"){orders{uid}}}");
 
-							if(debugm == "Logging") dt.logging("mutation m {addOrderToTerminalTicket(terminalId:\"" + terminal_id + "\",productName:\""+graphqlmetin(fisyaziadi)+"\",quantity:"+Convert.ToDecimal(adet)+",portion:\""+graphqlmetin(porsiyonadi)+"\"){orders{uid}}}");
+							if(debugm == "Logging") dt.logging("mutation m {addOrderToTerminalTicket(terminalId:\"" + terminal_id + "\",productName:\""+graphqlmetin(fisyaziadi)+"\",quantity:"+Convert.ToDecimal(adet, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)+",portion:\""+graphqlmetin(porsiyonadi)+"\"){orders{uid}}}");
 
 							post.Headers.Add("Authorization", "Bearer " + access_token);
 							post.Headers[HttpRequestHeader.ContentType] = "application/json";
@@ -224,9 +225,9 @@ namespace Plugins {
 
 							var toplamfiyatyeni = toplamfiyat.Replace(",",".");
 
-							var toplamfiyatyeni2 = Convert.ToDecimal(toplamfiyatyeni);
+							var toplamfiyatyeni2 = Convert.ToDecimal(toplamfiyatyeni, System.Globalization.CultureInfo.InvariantCulture);
 
-							toplamfiyatyeni2 = toplamfiyatyeni2 / Convert.ToDecimal(adet);
+							toplamfiyatyeni2 = toplamfiyatyeni2 / Convert.ToDecimal(adet, System.Globalization.CultureInfo.InvariantCulture);
 
 							var toplamfiyatyeni3 = toplamfiyatyeni2.ToString().Replace(",",".");
 
@@ -323,6 +324,8 @@ namespace Plugins {
 						timer_calistir();
 
       				} catch(Exception err) {
+
+						MessageBox.Show(err.Message);
 
 						window.Topmost = false;
 						window.confirm_button.IsEnabled = true;

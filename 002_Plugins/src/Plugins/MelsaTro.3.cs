@@ -245,7 +245,8 @@ namespace Plugins
                     dilsecimi.SelectedValuePath = "Value";
 
                     string ConnStr = Application.Current.Properties["connection_string"].ToString();
-                    SqlConnection conn = new SqlConnection(ConnStr);
+                    // Disposed when the try block is left, also on an exception.
+                    using SqlConnection conn = new SqlConnection(ConnStr);
                     conn.Open();
 
                     SqlCommand cmd = new SqlCommand("select Name from Users", conn);

@@ -226,10 +226,10 @@ namespace Plugins
 
                     // The match is done with Contains on the {ID, Name} pair, so a category whose
                     // name equals the product's CategoryID text can also match. If nothing
-                    // matches, item is null and reading item[1] on the next lines throws.
+                    // matches, the product goes into the misc group.
                     var item = categories.FirstOrDefault(c => c.Contains(product.CategoryID.ToString()));
                     int product_id = product.ID;
-                    String category = item[1].ToString();
+                    String category = item != null ? item[1].ToString() : misc;
                     String product_name = product.Name.ToString();
                     String product_price = product.Price.ToString();
                     int new_product_id = 0;
@@ -243,8 +243,8 @@ namespace Plugins
 
                     if (sambaId == "")
                     {
-                        // If creation throws a WebException, new_product_id stays 0. That 0 is
-                        // still written to the product mapping below when no mapping exists yet.
+                        // If creation throws a WebException, the product is skipped and no
+                        // mapping is written, so the next fetch creates it again.
                         DataTable dt = new DataTable();
                         try
                         {
@@ -280,7 +280,12 @@ namespace Plugins
                                     Console.WriteLine(responseText);
                                 }
                             }
+                            continue;
                         }
+                    }
+                    else
+                    {
+                        new_product_id = Convert.ToInt32(sambaId);
                     }
                     
                     // The mapping row is keyed by the platform product ID, so fetching the same
@@ -310,10 +315,9 @@ namespace Plugins
                             {
                                 try
                                 {
-                                    // Convert.ToInt32 throws FormatException on a non-numeric
-                                    // ExternalID, and that exception is not caught by the
-                                    // WebException handler. A null ExternalID becomes 0.
-                                    dbc.porsiyonekle(portionId, Convert.ToInt32(portionExternalId), Convert.ToInt32(porsiyon_status), portioname, portionprice.ToString());
+                                    // A null or non-numeric ExternalID becomes 0.
+                                    int.TryParse(portionExternalId, out int externalId);
+                                    dbc.porsiyonekle(portionId, externalId, Convert.ToInt32(porsiyon_status), portioname, portionprice.ToString());
                                 }
                                 catch (WebException ex)
                                 {

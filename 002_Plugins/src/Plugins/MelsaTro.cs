@@ -59,8 +59,11 @@ namespace Plugins
         {
             InitializeComponent();
             toplabel.Text = "MelsaTro Integration for SambaPOS " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            // The plug-in is created NonShared, so each new instance adds these static handlers
-            // again and one exception is then reported once per live instance.
+            // The plug-in is created NonShared, so each new instance first removes these static
+            // handlers and adds them again, and one exception is reported once.
+            AppDomain.CurrentDomain.UnhandledException -= new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
+            TaskScheduler.UnobservedTaskException -= new System.EventHandler<System.Threading.Tasks.UnobservedTaskExceptionEventArgs>(TaskScheduler_UnobservedTaskException);
+            Application.Current.DispatcherUnhandledException -= new System.Windows.Threading.DispatcherUnhandledExceptionEventHandler(DispatcherUnhandledException);
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
             TaskScheduler.UnobservedTaskException += new System.EventHandler<System.Threading.Tasks.UnobservedTaskExceptionEventArgs>(TaskScheduler_UnobservedTaskException);
             Application.Current.DispatcherUnhandledException += new System.Windows.Threading.DispatcherUnhandledExceptionEventHandler(DispatcherUnhandledException);

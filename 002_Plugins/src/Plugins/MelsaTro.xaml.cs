@@ -19,9 +19,10 @@ namespace Plugins
     {
         /// <summary>
         /// Runs on the UI thread's dispatcher timer. Each tick advances two counters, so the token
-        /// refresh and the order poll run at different rates.
+        /// refresh and the order poll run at different rates. The order request itself runs off the
+        /// UI thread, and the timer waits while it is out.
         /// </summary>
-        private void timer_Tick(object sender, EventArgs e)
+        private async void timer_Tick(object sender, EventArgs e)
         {
             count++;
             refreshcount++;
@@ -51,14 +52,15 @@ namespace Plugins
                     sentity = samba_entity.Text;
                 }));
                     
-                string dt = _restaclient.GetPendingOrdersSync(_sessionToken);
+                timer.IsEnabled = false;
+                string dt = await System.Threading.Tasks.Task.Run(() => _restaclient.GetPendingOrdersSync(_sessionToken));
+                timer.IsEnabled = true;
                 if(dt!=null) { 
                 responsejson = JObject.Parse(dt);
                               foreach (var x in responsejson.Orders)
                 {
-                        // The timer is stopped as soon as any order comes in. Nothing in this
-                        // method turns it back on, except the catch path.
-                        timer.IsEnabled = false;
+                        try
+                        {
                         string address = "";
                         string phone = "";
                               // Orders without CustomerAddress make the indexer throw. In that
@@ -104,6 +106,9 @@ namespace Plugins
               adapt2.Fill(dt2);
               order_grid.ItemsSource = dt2.DefaultView;
 
+                        // The timer is stopped as soon as an order is shown; accepting or
+                        // rejecting it in the onay window starts polling again.
+                        timer.IsEnabled = false;
                         onay win2 = new onay();
                 win2.Topmost = true;
                         win2.siparisno.Content = ID;
@@ -112,13 +117,21 @@ namespace Plugins
                         win2.musteri_urunler.Text = productList;
                         win2.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                         win2.Show();
+                        }
+                        catch (Exception ex)
+                        {
+                            // An order that cannot be read or stored is left out, and the orders
+                            // after it are still shown.
+                            if (debugm == "Logging") db.logging(ex.Message);
+                        }
                     }
                 }
                 }
-                catch(Exception)
+                catch(Exception ex)
                 {
-                    // Any failure, whether from a parse, the network or the database, stops this
-                    // timer, resets the stored timer flag and restarts it through timer_calistir.
+                    // Any other failure, whether from a parse, the network or the database, stops
+                    // this timer, resets the stored timer flag and restarts it through timer_calistir.
+                    if (debugm == "Logging") new db_controls().logging(ex.Message);
                     timer.Stop();
                     Application.Current.Properties["resta_timer"] = "0";
                     timer_calistir();
