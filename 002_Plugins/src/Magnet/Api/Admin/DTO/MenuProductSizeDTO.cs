@@ -4,7 +4,7 @@ namespace Magnet.Api.Admin.DTO
     {
         public int ID { get; set; }
         /// <summary>
-        /// Text on the wire; the menu import turns it into a number, 0 when it is none.
+        /// Text on the wire; the menu import turns it into a number, 0 when it is missing or not a number.
         /// </summary>
         public string ExternalID { get; set; }
         public string Name { get; set; }
