@@ -14,8 +14,7 @@ namespace plugins
         public restaclient()
         {
             this._restClient = new RestClient();
-            var newvar = new Uri(REST_API_BASE_URL);
-            _restClient.BaseUrl = newvar;
+            _restClient.BaseUrl = new Uri(REST_API_BASE_URL);
         }
 
         public void Login(string email, string password, ApiClient apiClient, int apiClientVersion, Action<IRestResponse<LoginResponse>> callback)
@@ -49,9 +48,7 @@ namespace plugins
         {
             RestRequest request = new RestRequest("Order/Pending", Method.GET);
             request.AddParameter("sessionToken", sessionToken);
-            var x = _restClient.Execute(request);
-            string retu = x.Content;
-            return retu;
+            return _restClient.Execute(request).Content;
         }
 
         public void GetProcessedOrders(string sessionToken, int count, Action<IRestResponse<OrderListResponse>> callback)
