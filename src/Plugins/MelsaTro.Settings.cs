@@ -33,9 +33,9 @@ namespace Plugins
             // Convert.ToInt32 throws on a non-numeric id, and because the local update has already
             // run by then, the local row can be marked rejected without the remote call.
             System.Console.WriteLine("İşlem Yap");
-            onay f1 = new onay();
-            f1.confirm_button.IsEnabled = false;
-            f1.void_button.IsEnabled = false;
+            onay window = new onay();
+            window.confirm_button.IsEnabled = false;
+            window.void_button.IsEnabled = false;
             db_controls dbcontrols = new db_controls();
             dbcontrols.orderguncelle(siparis, rejected_text);
             _restaclient.RejectOrder(_sessionToken, Convert.ToInt32(siparis), "Rejected", HandleOrderResponse);
@@ -48,10 +48,10 @@ namespace Plugins
             SqlDataAdapter adapt = new SqlDataAdapter(cmd);
             DataTable dt = new DataTable("in_melsatro_orders");
             adapt.Fill(dt);
-            f1.Topmost = false;
-            f1.confirm_button.IsEnabled = true;
-            f1.void_button.IsEnabled = true;
-            f1.Close();
+            window.Topmost = false;
+            window.confirm_button.IsEnabled = true;
+            window.void_button.IsEnabled = true;
+            window.Close();
             // The timer counter is reset to "0" before timer_calistir is called again.
             Application.Current.Properties["resta_timer"]="0";
             timer_calistir();
@@ -130,17 +130,15 @@ namespace Plugins
 
                 wcCache.Headers.Add("Authorization", "Bearer " + access_token);
                 wcCache.Headers[HttpRequestHeader.ContentType] = "application/json";
-                var resultCache = wcCache.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString() + "/api/graphql", JsonConvert.SerializeObject(queryCache));
+                wcCache.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString() + "/api/graphql", JsonConvert.SerializeObject(queryCache));
                 //cache updated
 
                 var api_result = Newtonsoft.Json.Linq.JObject.Parse(result);
                 var data = api_result["data"];
 
-                var satirno = data["isEntityExists"];
-
                 // The explicit cast requires a JSON boolean. A null or a string value throws, and
                 // the catch turns that into false.
-                return (bool)satirno;
+                return (bool)data["isEntityExists"];
             }
             catch
             {
@@ -194,7 +192,7 @@ namespace Plugins
 
             wc.Headers.Add("Authorization", "Bearer " + access_token);
             wc.Headers[HttpRequestHeader.ContentType] = "application/json";
-            var result = wc.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString() + "/api/graphql", JsonConvert.SerializeObject(query));
+            wc.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString() + "/api/graphql", JsonConvert.SerializeObject(query));
         }
 
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -430,8 +428,7 @@ namespace Plugins
 
                 // If access_token is absent, GetValue returns null and ToString throws. The catch
                 // then marks the connection red and sets samba_baglanti to 0.
-                var al = api_result.GetValue("access_token");
-                access_token = al.ToString();
+                access_token = api_result.GetValue("access_token").ToString();
 
 
                 if (access_token != "")
@@ -457,10 +454,8 @@ namespace Plugins
 
                     var data = api_result_user["data"];
 
-                    var satirno = data["registerTerminal"];
-
                     // terminal_id holds whatever the server returns for registerTerminal.
-                    terminal_id = satirno.ToString();
+                    terminal_id = data["registerTerminal"].ToString();
 
                 }
                 else
@@ -527,8 +522,7 @@ namespace Plugins
                 string result = Encoding.ASCII.GetString(wcr);
                 var api_result = Newtonsoft.Json.Linq.JObject.Parse(result);
 
-                var al = api_result.GetValue("access_token");
-                access_token = al.ToString();
+                access_token = api_result.GetValue("access_token").ToString();
 
 
                 if (access_token != "")
@@ -553,9 +547,7 @@ namespace Plugins
 
                     var data = api_result_user["data"];
 
-                    var satirno = data["registerTerminal"];
-
-                    terminal_id = satirno.ToString();
+                    terminal_id = data["registerTerminal"].ToString();
                 }
                 else
                 {
