@@ -19,54 +19,50 @@ namespace Plugins {
 		
 		public void islemyap(string siparis){
 
-			foreach (var aa in responsejson.Orders) {
-				if (aa["ID"].ToString() == siparis) {
+			foreach (var order in responsejson.Orders) {
+				if (order["ID"].ToString() == siparis) {
         			onay window = new onay();
         			try {
         				window.confirm_button.IsEnabled = false;
 						window.void_button.IsEnabled = false;
 
-						db_controls dt = new db_controls();
+						db_controls db = new db_controls();
 
 						string entity="";
         				
 						Telemetry.TrackEvent("New Order");
 
-        				string ad = aa["Customer"]["FullName"];
+        				string ad = order["Customer"]["FullName"];
 
 						string adres = "";
 						string adrestelefon = "";
 						string not = "";
 
-						string customeradrestelefon;
-
 						try {
-							customeradrestelefon = aa["CustomerAddress"]["Phone"];
-							adrestelefon = customeradrestelefon;
+							adrestelefon = order["CustomerAddress"]["Phone"];
 
 							// get customer address
-							var customeradresilce = aa["CustomerAddress"]["CityTownName"];
-							var customeradresmahalle = aa["CustomerAddress"]["Street1"];
-							var customeradressokak = aa["CustomerAddress"]["Street2"];
-							var customeradrestarif = aa["CustomerAddress"]["Street3"];
-							string customeradresacik = aa["CustomerAddress"]["Directions"];
-							not = customeradresacik;
-							var customeradresbolge = aa["CustomerAddress"]["DistrictName"];
-							var customeradresil = aa["CustomerAddress"]["StateProvinceName"];
+							var customeradresilce = order["CustomerAddress"]["CityTownName"];
+							var customeradresmahalle = order["CustomerAddress"]["Street1"];
+							var customeradressokak = order["CustomerAddress"]["Street2"];
+							var customeradrestarif = order["CustomerAddress"]["Street3"];
+							not = order["CustomerAddress"]["Directions"];
+							var customeradresbolge = order["CustomerAddress"]["DistrictName"];
+							var customeradresil = order["CustomerAddress"]["StateProvinceName"];
 
 							adres = string.Join(" ", customeradresmahalle, customeradressokak, customeradrestarif, customeradresbolge, customeradresilce, customeradresil);
 						}catch {
 							// get customer phone
-							adrestelefon = aa["Customer"]["Mobile"];
+							adrestelefon = order["Customer"]["Mobile"];
 						}
 						 
 						// get Note
-						var customernote = aa["Note"];
+						var customernote = order["Note"];
 
 						// get PaymentType
-						var payment_type = aa["PaymentMethod"]["Name"];
+						var payment_type = order["PaymentMethod"]["Name"];
 
-        				var siparistipi = aa["DeliveryType"];
+        				var siparistipi = order["DeliveryType"];
         				string siparistipiadi = delivery_text;
 
         				if (siparistipi == "1") {
@@ -75,8 +71,8 @@ namespace Plugins {
         					siparistipiadi = pickup_text;
         				};
 
-        				string puan = aa["UsedPoints"].ToString();
-        				string indirim = aa["Discount"].ToString();
+        				string puan = order["UsedPoints"].ToString();
+        				string indirim = order["Discount"].ToString();
         				
         				puan = puan.Replace(",", ".");
         				indirim = indirim.Replace(",", ".");
@@ -105,12 +101,12 @@ namespace Plugins {
    							{ "query", "mutation {createTerminalTicket(terminalId:\"" + terminal_id + "\"){id}}" }
 						};
 
-						if(debugm == "Logging") dt.logging("mutation {createTerminalTicket(terminalId:\"" + terminal_id + "\"){id}}");
+						if(debugm == "Logging") db.logging("mutation {createTerminalTicket(terminalId:\"" + terminal_id + "\"){id}}");
 
 						posto.Headers.Add("Authorization", "Bearer " + access_token);
 						posto.Headers[HttpRequestHeader.ContentType] = "application/json";
 
-						var jsonString = posto.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values1));
+						posto.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values1));
 
 						var toast = new Plugin.tpop
 						(we_record_text + " \r\n \r\n" + from_text + ad, "")
@@ -130,12 +126,12 @@ namespace Plugins {
 							var valuess = new Dictionary<string, string>();
     						valuess.Add("query", "mutation m {addCalculationToTerminalTicket(terminalId:\""+terminal_id+"\",calculationName:\""+samba_point.Text+"\",amount:"+puan+"){id}}");
 
-							if(debugmode.Text == "Logging") dt.logging("mutation m {addCalculationToTerminalTicket(terminalId:\"" + terminal_id + "\",calculationName:\""+samba_point.Text+"\",amount:" + puan + "){id}}");
+							if(debugmode.Text == "Logging") db.logging("mutation m {addCalculationToTerminalTicket(terminalId:\"" + terminal_id + "\",calculationName:\""+samba_point.Text+"\",amount:" + puan + "){id}}");
 
 							wpost.Headers.Add("Authorization", "Bearer " + access_token);
 							wpost.Headers[HttpRequestHeader.ContentType] = "application/json";
 
-							var jsonStringwwt = wpost.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(valuess));
+							wpost.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(valuess));
 						}
 
 						if (indirim.ToString() != "0") {
@@ -146,23 +142,23 @@ namespace Plugins {
 							var valuess2 = new Dictionary<string, string>();
     						valuess2.Add("query", "mutation m {addCalculationToTerminalTicket(terminalId:\""+terminal_id+"\",calculationName:\""+samba_discount.Text+"\",amount:"+indirim+"){id}}");
 
-							if(debugmode.Text == "Logging") dt.logging("mutation m {addCalculationToTerminalTicket(terminalId:\"" + terminal_id + "\",calculationName:\""+samba_discount.Text+"\",amount:" + indirim + "){id}}");
+							if(debugmode.Text == "Logging") db.logging("mutation m {addCalculationToTerminalTicket(terminalId:\"" + terminal_id + "\",calculationName:\""+samba_discount.Text+"\",amount:" + indirim + "){id}}");
 
 							wpost2.Headers.Add("Authorization", "Bearer " + access_token);
 							wpost2.Headers[HttpRequestHeader.ContentType] = "application/json";
 
-							var jsonStringw = wpost2.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(valuess2));
+							wpost2.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(valuess2));
 						}
 
 						int i = 0;
 
-        				foreach (var item in aa.Items)
+        				foreach (var item in order.Items)
         				{
 							// items
-							string pisinyaadi = item.ProductID.ToString();
+							string pisinyaurunid = item.ProductID.ToString();
         					string pisinyaporsiyonid = item.ProductSizeID.ToString();
 
-        					string fisyaziadi = dt.sambaurunbul(Convert.ToInt32(pisinyaadi));
+        					string fisyaziadi = db.sambaurunbul(Convert.ToInt32(pisinyaurunid));
 
         					if (fisyaziadi == "")
         					{
@@ -180,20 +176,20 @@ namespace Plugins {
 
         					string porsiyonadi = "Normal";
 
-        					if (dt.porsiyonbul(pisinyaporsiyonid) != "")
+        					if (db.porsiyonbul(pisinyaporsiyonid) != "")
         					{
-        						porsiyonadi = dt.porsiyonbul(pisinyaporsiyonid);
+        						porsiyonadi = db.porsiyonbul(pisinyaporsiyonid);
         					}
 
         					dynamic array = new Newtonsoft.Json.Linq.JArray();
 
-        					foreach (var porsiyonall in item.Options)
+        					foreach (var secenek in item.Options)
 							{
-        						foreach (var iz in porsiyonall.Values)
+        						foreach (var deger in secenek.Values)
         						{
 									dynamic obj = new Newtonsoft.Json.Linq.JObject();
 									obj.tagName = "Default";
-									obj.tag = iz.Name.ToString();
+									obj.tag = deger.Name.ToString();
 									obj.price = 0;
                             		obj.quantity = 1;
                             		array.Add(obj);
@@ -210,39 +206,37 @@ namespace Plugins {
 							var values = new Dictionary<string, string>();
     						values.Add("query", "mutation m {addOrderToTerminalTicket(terminalId:\""+terminal_id+"\",productName:\""+graphqlmetin(fisyaziadi)+"\",quantity:"+Convert.ToDecimal(adet, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)+",portion:\""+graphqlmetin(porsiyonadi)+"\"){orders{uid}}}");
 
-							if(debugm == "Logging") dt.logging("mutation m {addOrderToTerminalTicket(terminalId:\"" + terminal_id + "\",productName:\""+graphqlmetin(fisyaziadi)+"\",quantity:"+Convert.ToDecimal(adet, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)+",portion:\""+graphqlmetin(porsiyonadi)+"\"){orders{uid}}}");
+							if(debugm == "Logging") db.logging("mutation m {addOrderToTerminalTicket(terminalId:\"" + terminal_id + "\",productName:\""+graphqlmetin(fisyaziadi)+"\",quantity:"+Convert.ToDecimal(adet, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)+",portion:\""+graphqlmetin(porsiyonadi)+"\"){orders{uid}}}");
 
 							post.Headers.Add("Authorization", "Bearer " + access_token);
 							post.Headers[HttpRequestHeader.ContentType] = "application/json";
 
 							var jsonStrings = post.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values));
 
-							var aaa=Newtonsoft.Json.Linq.JObject.Parse(jsonStrings);
+							var cevap=Newtonsoft.Json.Linq.JObject.Parse(jsonStrings);
 
-							dynamic results=aaa["data"];
+							dynamic results=cevap["data"];
 									
 							string orderuid = results["addOrderToTerminalTicket"]["orders"][i].GetValue("uid");
 
-							var toplamfiyatyeni = toplamfiyat.Replace(",",".");
+							var birimfiyat = Convert.ToDecimal(toplamfiyat, System.Globalization.CultureInfo.InvariantCulture);
 
-							var toplamfiyatyeni2 = Convert.ToDecimal(toplamfiyatyeni, System.Globalization.CultureInfo.InvariantCulture);
+							birimfiyat = birimfiyat / Convert.ToDecimal(adet, System.Globalization.CultureInfo.InvariantCulture);
 
-							toplamfiyatyeni2 = toplamfiyatyeni2 / Convert.ToDecimal(adet, System.Globalization.CultureInfo.InvariantCulture);
-
-							var toplamfiyatyeni3 = toplamfiyatyeni2.ToString().Replace(",",".");
+							var birimfiyatmetni = birimfiyat.ToString().Replace(",",".");
 
 							WebClient posta = new WebClient();
 							posta.Encoding = System.Text.Encoding.UTF8;
 
 							var values2 = new Dictionary<string, string>();
-    						values2.Add("query", "mutation m {updateOrderOfTerminalTicket(terminalId:\""+terminal_id+"\",orderUid:\""+orderuid+"\",price:"+toplamfiyatyeni3+",orderTags:["+extragelsin+"]){uid}}");
+    						values2.Add("query", "mutation m {updateOrderOfTerminalTicket(terminalId:\""+terminal_id+"\",orderUid:\""+orderuid+"\",price:"+birimfiyatmetni+",orderTags:["+extragelsin+"]){uid}}");
 
-							if(debugm == "Logging") dt.logging("mutation m {updateOrderOfTerminalTicket(terminalId:\"" + terminal_id + "\",orderUid:\""+orderuid+"\",price:"+toplamfiyatyeni3+",orderTags:["+extragelsin+"]){uid}}");
+							if(debugm == "Logging") db.logging("mutation m {updateOrderOfTerminalTicket(terminalId:\"" + terminal_id + "\",orderUid:\""+orderuid+"\",price:"+birimfiyatmetni+",orderTags:["+extragelsin+"]){uid}}");
 
 							posta.Headers.Add("Authorization", "Bearer " + access_token);
 							posta.Headers[HttpRequestHeader.ContentType] = "application/json";
 
-							var jsonStringa = posta.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values2));
+							posta.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values2));
 
 						  i = i + 1;
 						}
@@ -254,7 +248,7 @@ namespace Plugins {
 						string ticketnote = graphqlmetin(not + " - " + customernote.ToString());
 
 						var values3 = new Dictionary<string, string>();
-						if(debugm == "Logging") dt.logging("mutation m {updateTerminalTicket(terminalId:\"" + terminal_id + "\",note:\"" + ticketnote + "\"," + ticketstate + "," + tickettags + ")}");
+						if(debugm == "Logging") db.logging("mutation m {updateTerminalTicket(terminalId:\"" + terminal_id + "\",note:\"" + ticketnote + "\"," + ticketstate + "," + tickettags + ")}");
 
     					values3.Add("query", "mutation m {updateTerminalTicket(terminalId:\""+terminal_id+"\",note:\""+ticketnote+"\","+ticketstate+","+tickettags+")}");
 
@@ -264,7 +258,7 @@ namespace Plugins {
 						posta2.Headers.Add("Authorization", "Bearer " + access_token);
 						posta2.Headers[HttpRequestHeader.ContentType] = "application/json";
 
-						var jsonStringaw = posta2.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values3));
+						posta2.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values3));
 
 						WebClient posto2 = new WebClient();
 						posto2.Encoding = System.Text.Encoding.UTF8;
@@ -272,15 +266,13 @@ namespace Plugins {
 						var values4 = new Dictionary<string, string>();
     					values4.Add("query", "mutation m {changeEntityOfTerminalTicket (terminalId:\""+terminal_id+"\",type:\""+sentity+"\",name:\""+graphqlmetin(entity)+"\"){uid}}");
 					
-						if(debugm == "Logging") dt.logging("mutation m {changeEntityOfTerminalTicket (terminalId:\"" + terminal_id + "\",type:\""+sentity+"\",name:\"" + graphqlmetin(entity) + "\"){uid}}");
+						if(debugm == "Logging") db.logging("mutation m {changeEntityOfTerminalTicket (terminalId:\"" + terminal_id + "\",type:\""+sentity+"\",name:\"" + graphqlmetin(entity) + "\"){uid}}");
 
 						posto2.Headers.Add("Authorization", "Bearer " + access_token);
 						posto2.Headers[HttpRequestHeader.ContentType] = "application/json";
 
-						var jsonStringas = posto2.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values4));
+						posto2.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values4));
 
-						db_controls closeticket = new db_controls();
-						
 						WebClient posto3 = new WebClient();
 						posto3.Encoding = System.Text.Encoding.UTF8;
 
@@ -288,16 +280,16 @@ namespace Plugins {
    							{ "query", "mutation m {closeTerminalTicket(terminalId:\"" + terminal_id + "\")}" }
 						};
 
-						if(debugm == "Logging") dt.logging("mutation m { closeTerminalTicket(terminalId:\"" + terminal_id + "\")}");
+						if(debugm == "Logging") db.logging("mutation m { closeTerminalTicket(terminalId:\"" + terminal_id + "\")}");
 
 						posto3.Headers.Add("Authorization", "Bearer " + access_token);
 						posto3.Headers[HttpRequestHeader.ContentType] = "application/json";
 
-						var jsonString5 = posto3.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values5));
+						posto3.UploadString(Application.Current.Properties["mesaj_sunucu"].ToString()+"/api/graphql", Newtonsoft.Json.JsonConvert.SerializeObject(values5));
 
-						closeticket.postrefresh(access_token);
+						db.postrefresh(access_token);
 
-						closeticket.orderguncelle(siparis,accepted_text);
+						db.orderguncelle(siparis,accepted_text);
 
 						_restaclient.AcceptOrder(_sessionToken, Convert.ToInt32(siparis), 10, HandleOrderResponse);
 
