@@ -53,10 +53,10 @@ namespace Plugins
                 }));
                     
                 timer.IsEnabled = false;
-                string dt = await System.Threading.Tasks.Task.Run(() => _restaclient.GetPendingOrdersSync(_sessionToken));
+                string cevap = await System.Threading.Tasks.Task.Run(() => _restaclient.GetPendingOrdersSync(_sessionToken));
                 timer.IsEnabled = true;
-                if(dt!=null) { 
-                responsejson = JObject.Parse(dt);
+                if(cevap!=null) { 
+                responsejson = JObject.Parse(cevap);
                               foreach (var x in responsejson.Orders)
                 {
                         try
@@ -86,10 +86,9 @@ namespace Plugins
                                 var total = x["Total"].ToString();
                                 var d = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
                                 var ID = x["ID"].ToString();
-                                string phono = Convert.ToString(phone);
                                 // The order is saved with the local time, in ISO-like format, and
                                 // the waiting status text before it is shown.
-                                db.orderekle(ID, total, customer_name, phono, d, waiting_text);
+                                db.orderekle(ID, total, customer_name, phone, d, waiting_text);
 
 
 
@@ -100,11 +99,11 @@ namespace Plugins
               string connectionString = Application.Current.Properties["connection_string"].ToString();
               SqlConnection conn = new SqlConnection(connectionString);
               string query = "select * from in_melsatro_orders order by id desc";
-              SqlCommand cmd2 = new SqlCommand(query, conn);
-              SqlDataAdapter adapt2 = new SqlDataAdapter(cmd2);
-              DataTable dt2 = new DataTable("in_melsatro_orders");
-              adapt2.Fill(dt2);
-              order_grid.ItemsSource = dt2.DefaultView;
+              SqlCommand cmd = new SqlCommand(query, conn);
+              SqlDataAdapter adapt = new SqlDataAdapter(cmd);
+              DataTable dt = new DataTable("in_melsatro_orders");
+              adapt.Fill(dt);
+              order_grid.ItemsSource = dt.DefaultView;
 
                         // The timer is stopped as soon as an order is shown; accepting or
                         // rejecting it in the onay window starts polling again.
