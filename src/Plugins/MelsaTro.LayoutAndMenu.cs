@@ -250,11 +250,9 @@ namespace Plugins
                         {
                             dt.Columns.Add("Name", typeof(string));
                             dt.Columns.Add("Price", typeof(decimal));
-                            foreach (var session in product.Sizes)
+                            foreach (var size in product.Sizes)
                             {
-                                String Name = session.Name;
-                                decimal Price = session.Price;
-                                dt.Rows.Add(Name, Price);
+                                dt.Rows.Add(size.Name, size.Price);
                             }
                             // Products with sizes are created with their portions in one call;
                             // products without sizes go through the plain create call. Both use
@@ -307,17 +305,17 @@ namespace Plugins
                         // The local product is looked up again by name after any creation above,
                         // so portions can attach to a product made moments earlier. If it still
                         // cannot be found, its portions are skipped.
-                        String porsiyon_status = dbc.sambaurunisimbul(product_name);
-                        if (porsiyon_status != "")
+                        String samba_product_id = dbc.sambaurunisimbul(product_name);
+                        if (samba_product_id != "")
                         {
-                            String samba_portion_id = dbc.porsiyonisimbul(portioname, porsiyon_status);
+                            String samba_portion_id = dbc.porsiyonisimbul(portioname, samba_product_id);
                             if(samba_portion_id == "")
                             {
                                 try
                                 {
                                     // A null or non-numeric ExternalID becomes 0.
                                     int.TryParse(portionExternalId, out int externalId);
-                                    dbc.porsiyonekle(portionId, externalId, Convert.ToInt32(porsiyon_status), portioname, portionprice.ToString());
+                                    dbc.porsiyonekle(portionId, externalId, Convert.ToInt32(samba_product_id), portioname, portionprice.ToString());
                                 }
                                 catch (WebException ex)
                                 {
