@@ -270,7 +270,6 @@ namespace Plugins
                 SqlCommand    cmd        = new SqlCommand("select top 1 Id,StartDate,EndDate from WorkPeriods order by Id desc", baglanti);
                 cmd.CommandType          = CommandType.Text;
 
-                SqlDataAdapter da        = new SqlDataAdapter(cmd);
                 SqlDataReader reader     = cmd.ExecuteReader();
 
                 while (reader.Read())
