@@ -108,14 +108,14 @@ namespace Plugins
                         // The timer is stopped as soon as an order is shown; accepting or
                         // rejecting it in the onay window starts polling again.
                         timer.IsEnabled = false;
-                        onay win2 = new onay();
-                win2.Topmost = true;
-                        win2.siparisno.Content = ID;
-                        win2.musteri_adi.Content = customer_text + customer_name;
-                        win2.musteri_adres.Text = address_text+address;
-                        win2.musteri_urunler.Text = productList;
-                        win2.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                        win2.Show();
+                        onay window = new onay();
+                window.Topmost = true;
+                        window.siparisno.Content = ID;
+                        window.musteri_adi.Content = customer_text + customer_name;
+                        window.musteri_adres.Text = address_text+address;
+                        window.musteri_urunler.Text = productList;
+                        window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                        window.Show();
                         }
                         catch (Exception ex)
                         {
